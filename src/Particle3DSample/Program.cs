@@ -1,0 +1,20 @@
+/*
+ * Entry point that creates the particle sample game, runs its loop, and disposes the game when Run
+ * returns.
+ */
+namespace Particle3DSample
+{
+    /// <summary>
+    /// The main class.
+    /// </summary>
+    static class Program
+    {
+        static void Main()
+        {
+            using (Particle3DSampleGame game = new Particle3DSampleGame())
+            {
+                game.Run();
+            }
+        }
+    }
+}
