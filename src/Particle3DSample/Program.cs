@@ -11,7 +11,7 @@ namespace Particle3DSample
     {
         static void Main()
         {
-            using (Particle3DSampleGame game = new Particle3DSampleGame())
+            using (AvatarRagdollsEngine.GameStateManagementGame game = new AvatarRagdollsEngine.GameStateManagementGame())
             {
                 game.Run();
             }
