@@ -176,6 +176,35 @@ namespace AvatarRagdolls.Tests
             }
         }
 
+        /// <summary>Moves down a menu from its first entry to the given one and chooses it with A.</summary>
+        public IEnumerable<object> Choose(int entry)
+        {
+            for (int i = 0; i < entry; i++)
+                yield return Tap(Buttons.DPadDown);
+            yield return Tap(Buttons.A);
+        }
+
+        /// <summary>From the main menu through the lobby into a game controlled by player One.</summary>
+        public IEnumerable<object> StartGame()
+        {
+            yield return Choose(0);
+            yield return Until(() => Screen<LobbyScreen>() != null, "the lobby");
+            yield return Tap(Buttons.Start);
+            yield return Until(() => Screens.Last() is GameplayScreen { ScreenState: ScreenState.Active }, "the game", 1200);
+        }
+
+        /// <summary>Reads a field (of any access) of an object or of its base classes.</summary>
+        public static T Field<T>(object target, string name)
+        {
+            for (Type type = target.GetType(); type != null; type = type.BaseType)
+            {
+                FieldInfo field = type.GetField(name, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
+                if (field != null)
+                    return (T)field.GetValue(target);
+            }
+            throw new MissingFieldException(target.GetType().Name, name);
+        }
+
         /// <summary>Presses and releases a button of a pad, two updates each.</summary>
         public IEnumerable<object> Tap(Buttons button, int pad = 0)
         {
