@@ -16,6 +16,9 @@ using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Input;
 using Xunit;
 
+// The games share one X display, and only the focused window gets input: one game at a time.
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
 namespace AvatarRagdolls.Tests
 {
     /// <summary>
@@ -130,6 +133,9 @@ namespace AvatarRagdolls.Tests
         {
             if (Pads[0] == null)
                 Pads[0] = VirtualPad.Attach();
+            // Input reaches the screens only while the window has the focus.
+            if (!Game.IsActive)
+                return;
             if (wait > 0)
             {
                 wait--;
@@ -171,7 +177,8 @@ namespace AvatarRagdolls.Tests
             for (int i = 0; !condition(); i++)
             {
                 if (i >= updates)
-                    throw new TimeoutException("Timed out waiting for " + what);
+                    throw new TimeoutException("Timed out waiting for " + what + "; screens: " +
+                                               string.Join(", ", Screens.Select(s => s.GetType().Name + " " + s.ScreenState)));
                 yield return 1;
             }
         }
@@ -184,12 +191,18 @@ namespace AvatarRagdolls.Tests
             yield return Tap(Buttons.A);
         }
 
-        /// <summary>From the main menu through the lobby into a game controlled by player One.</summary>
-        public IEnumerable<object> StartGame()
+        /// <summary>
+        /// From the main menu through the lobby into a game controlled by player One, its crates
+        /// laid out by a random generator of the given seed.
+        /// </summary>
+        public IEnumerable<object> StartGame(int seed = 2, IEnumerable<object> inLobby = null)
         {
             yield return Choose(0);
             yield return Until(() => Screen<LobbyScreen>() != null, "the lobby");
+            yield return inLobby ?? new object[0];
             yield return Tap(Buttons.Start);
+            GameplayScreen game = Field<GameScreen[]>(Screen<LoadingScreen>(), "screensToLoad").OfType<GameplayScreen>().Single();
+            typeof(GameplayScreen).GetField("random", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(game, new Random(seed));
             yield return Until(() => Screens.Last() is GameplayScreen { ScreenState: ScreenState.Active }, "the game", 1200);
         }
 
@@ -205,13 +218,16 @@ namespace AvatarRagdolls.Tests
             throw new MissingFieldException(target.GetType().Name, name);
         }
 
-        /// <summary>Presses and releases a button of a pad, two updates each.</summary>
+        /// <summary>
+        /// Presses and releases a button of a pad, each held until the game reads it (a slow
+        /// game runs several updates on one reading of the pads).
+        /// </summary>
         public IEnumerable<object> Tap(Buttons button, int pad = 0)
         {
             Pads[pad].Set(button, true);
-            yield return 2;
+            yield return Until(() => GamePad.GetState((PlayerIndex)pad).IsButtonDown(button), button + " down", 60);
             Pads[pad].Set(button, false);
-            yield return 2;
+            yield return Until(() => GamePad.GetState((PlayerIndex)pad).IsButtonUp(button), button + " up", 60);
         }
     }
 
