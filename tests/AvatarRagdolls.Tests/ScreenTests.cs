@@ -3,6 +3,7 @@
  */
 using System.Collections.Generic;
 using System.Linq;
+using System.Reflection;
 using AvatarRagdollsEngine;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.GamerServices;
@@ -106,6 +107,22 @@ namespace AvatarRagdolls.Tests
             Assert.IsType<BackgroundScreen>(d.Screens[0]);
             Assert.Equal(PlayerIndex.One, d.Screens[1].ControllingPlayer);
             Assert.Equal("MenuTrack", AudioManager.CurrentTrack);
+        }
+    
+        [Fact]
+        public void GameOverRestartSavesAndStartsANewGame() => GameProcess.Play("ScreenTests.GameOverRestart");
+
+        static IEnumerable<object> GameOverRestart(GameDriver d)
+        {
+            yield return d.StartGame();
+            GameplayScreen first = d.Screen<GameplayScreen>();
+            typeof(GameplayScreen).GetField("waterLevel", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(first, 100f);
+            yield return d.Until(() => d.Screens.Last() is GameOverScreen, "the game over screen", 400);
+            yield return d.Choose(0);
+            Assert.Equal(1, GameStateManagementGame.mScores.getFullListSize(0));
+            yield return d.Until(() => d.Screens.Last() is GameplayScreen { ScreenState: ScreenState.Active } next && next != first, "a new game", 1200);
+            Assert.Single(d.Screens);
+            Assert.True(localPlayers._isActive[0]);
         }
     }
 }
