@@ -38,12 +38,10 @@ namespace AvatarRagdollsEngine
         #region Initialization
 
         /// <summary>
-        /// Sets the manager up to load sounds through the game's content. Music of an earlier
-        /// game stops.
+        /// Sets the manager up to load sounds through the game's content.
         /// </summary>
         public static void Initialize(Game game)
         {
-            StopMusic();
             content = game.Content;
         }
 

@@ -69,21 +69,5 @@ namespace Microsoft.Xna.Framework.GamerServices
         }
 
         #endregion
-
-        #region Cleanup
-
-        /// <summary>
-        /// Signs everyone out when the game ends, so a later game starts afresh.
-        /// </summary>
-        protected override void Dispose(bool disposing)
-        {
-            for (PlayerIndex index = PlayerIndex.One; index <= PlayerIndex.Four; index++)
-                if (Gamer.SignedInGamers[index] != null)
-                    SignedInGamer.SignOut(index);
-
-            base.Dispose(disposing);
-        }
-
-        #endregion
     }
 }

@@ -25,7 +25,7 @@ namespace AvatarRagdolls.Tests
         }
 
         [Fact]
-        public void YLoadsTheGamersAvatarLater() => GameProcess.Play("LobbyTests.OwnAvatar");
+        public void LobbyLoadsAvatarsAndLeaves() => GameProcess.Play("LobbyTests.OwnAvatar");
 
         static IEnumerable<object> OwnAvatar(GameDriver d)
         {
@@ -38,6 +38,15 @@ namespace AvatarRagdolls.Tests
             yield return d.Until(() => localPlayers._avatar[0] != old, "the new avatar", 10);
             Assert.False(localPlayers._avatar[0].IsDisposed);
             Assert.Equal(71, localPlayers._AvatarBoneTransforms[0].Count);
+            d.Pads[0].Set(Buttons.Y, false);
+
+            // X loads a random avatar at once; B leaves the lobby.
+            AvatarRenderer own = localPlayers._avatar[0];
+            yield return d.Tap(Buttons.X);
+            Assert.NotSame(own, localPlayers._avatar[0]);
+            Assert.True(own.IsDisposed);
+            yield return d.Tap(Buttons.B);
+            Assert.IsType<MainMenuScreen>(d.Screens.Last());
         }
 
         /// <summary>Plugs in pad Two and joins it in the lobby: an upsell box in trial, then paid.</summary>
@@ -82,6 +91,19 @@ namespace AvatarRagdolls.Tests
             localPlayers._gamer[0].Privileges.AllowCommunication = GamerPrivilegeSetting.FriendsOnly;
             yield return d.Tap(Buttons.A);
             Assert.IsType<MainMenuScreen>(d.Screens.Last());
+        }
+
+        [Fact]
+        public void TrialExitDeclinedQuits() => GameProcess.Play("LobbyTests.TrialExit");
+
+        static IEnumerable<object> TrialExit(GameDriver d)
+        {
+            yield return d.Choose(5);
+            Assert.Contains("Would you like to upgrade", GameDriver.Field<string>(d.Screens.Last(), "message"));
+            d.ExitExpected = true;
+            yield return d.Tap(Buttons.B);
+            yield return 30;
+            Assert.Fail("the game is still running");
         }
 
         [Fact]
