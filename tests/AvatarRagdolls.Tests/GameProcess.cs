@@ -202,18 +202,29 @@ namespace AvatarRagdolls.Tests
             yield return inLobby ?? new object[0];
             yield return Tap(Buttons.Start);
             GameplayScreen game = Field<GameScreen[]>(Screen<LoadingScreen>(), "screensToLoad").OfType<GameplayScreen>().Single();
-            typeof(GameplayScreen).GetField("random", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(game, new Random(seed));
+            SetField(game, "random", new Random(seed));
             yield return Until(() => Screens.Last() is GameplayScreen { ScreenState: ScreenState.Active }, "the game", 1200);
         }
 
         /// <summary>Reads a field (of any access) of an object or of its base classes.</summary>
         public static T Field<T>(object target, string name)
         {
+            return (T)FieldOf(target, name).GetValue(target);
+        }
+
+        /// <summary>Sets a field (of any access) of an object or of its base classes.</summary>
+        public static void SetField(object target, string name, object value)
+        {
+            FieldOf(target, name).SetValue(target, value);
+        }
+
+        static FieldInfo FieldOf(object target, string name)
+        {
             for (Type type = target.GetType(); type != null; type = type.BaseType)
             {
                 FieldInfo field = type.GetField(name, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
                 if (field != null)
-                    return (T)field.GetValue(target);
+                    return field;
             }
             throw new MissingFieldException(target.GetType().Name, name);
         }

@@ -120,7 +120,7 @@ namespace AvatarRagdolls.Tests
             yield return d.StartGame();
             GameplayScreen g = d.Screen<GameplayScreen>();
             // The water starts just below the deadly level, then rises by itself.
-            typeof(GameplayScreen).GetField("waterLevel", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).SetValue(g, 12f);
+            GameDriver.SetField(g, "waterLevel", 12f);
             yield return d.Until(() => GameDriver.Field<bool[]>(g, "playerisDead")[0], "the player to drown", 900);
             Assert.True(GameDriver.Field<double[]>(g, "deadMessage")[0] > 0);
             Assert.Equal(Vector3.Zero, localPlayers._avatar[0].AmbientLightColor);

@@ -5,7 +5,6 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-using System.Reflection;
 using AvatarRagdollsEngine;
 using Microsoft.Xna.Framework.GamerServices;
 using Microsoft.Xna.Framework.Input;
@@ -29,7 +28,7 @@ namespace AvatarRagdolls.Tests
             Assert.False(File.Exists(GameStateManagementGame.ScoresFilePath));
             yield return d.StartGame();
             GameplayScreen g = d.Screen<GameplayScreen>();
-            typeof(GameplayScreen).GetField("waterLevel", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(g, 100f);
+            GameDriver.SetField(g, "waterLevel", 100f);
             yield return d.Until(() => d.Screens.Last() is GameOverScreen, "the game over screen", 400);
             int tenths = (int)(localPlayers._score[0] * 10);
             Assert.True(tenths > 0);

@@ -3,7 +3,6 @@
  */
 using System.Collections.Generic;
 using System.Linq;
-using System.Reflection;
 using AvatarRagdollsEngine;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.GamerServices;
@@ -116,7 +115,7 @@ namespace AvatarRagdolls.Tests
         {
             yield return d.StartGame();
             GameplayScreen first = d.Screen<GameplayScreen>();
-            typeof(GameplayScreen).GetField("waterLevel", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(first, 100f);
+            GameDriver.SetField(first, "waterLevel", 100f);
             yield return d.Until(() => d.Screens.Last() is GameOverScreen, "the game over screen", 400);
             yield return d.Choose(0);
             Assert.Equal(1, GameStateManagementGame.mScores.getFullListSize(0));
