@@ -140,9 +140,9 @@ namespace AvatarRagdollsEngine
 
         // camera
         Vector3 CameraPos;
-        float maxDistance;
-        float Xsweep;
-        float Ysweep;
+        float[] maxDistance;
+        float[] Xsweep;
+        float[] Ysweep;
 
         // other avatars
         int OTHERAVATARS;
@@ -181,6 +181,9 @@ namespace AvatarRagdollsEngine
             HEIGHT = new Single[4];
             maxHEIGHT = new Single[4];
             resetDollTimer = new float[4];
+            maxDistance = new float[4];
+            Xsweep = new float[4];
+            Ysweep = new float[4];
             GAMEISOVER = false;
             waterLevel = -10;
             spawned = 0;
@@ -580,6 +583,18 @@ namespace AvatarRagdollsEngine
 
         public override void UnloadContent()
         {
+            // The particle systems and the resources made here belong to this game only.
+            foreach (ParticleSystem particleSystem in new ParticleSystem[] { explosionParticles,
+                explosionSmokeParticles, projectileTrailParticles, smokePlumeParticles, fireParticles })
+            {
+                ScreenManager.Game.Components.Remove(particleSystem);
+                particleSystem.Dispose();
+            }
+            pixel.Dispose();
+            quadEffect.Dispose();
+            ground.Dispose();
+            sphere.Dispose();
+
             content.Unload();
         }
 
@@ -1023,7 +1038,7 @@ namespace AvatarRagdollsEngine
 
                                                 if (distance <= radiusExplosion)
                                                 {
-                                                    Vector2 dir = (v._fixture.Body.Position - _ragdoll[i].Body.Position);
+                                                    Vector2 dir = (v._fixture.Body.Position - fixtureB.Body.Position);
                                                     dir.Normalize();
                                                     dir *= (baseMagnitude / (distance * distance));
                                                     v._fixture.Body.ApplyLinearImpulse(dir);
@@ -1411,20 +1426,20 @@ namespace AvatarRagdollsEngine
                     }                    
 
                     Vector2 v = _ragdoll[i].Body.LinearVelocity;
-                    Xsweep = MathHelper.Lerp(Xsweep, -MathHelper.Clamp((v.X/15), -10, 10), 0.2f);
+                    Xsweep[i] = MathHelper.Lerp(Xsweep[i], -MathHelper.Clamp((v.X/15), -10, 10), 0.2f);
 
-                    Ysweep = MathHelper.Lerp(Ysweep, -MathHelper.Clamp(v.Y / 15, -10, 10), 0.2f);
+                    Ysweep[i] = MathHelper.Lerp(Ysweep[i], -MathHelper.Clamp(v.Y / 15, -10, 10), 0.2f);
 
-                    maxDistance = MathHelper.Lerp(maxDistance, -Math.Abs(MathHelper.Clamp((v.Y / 3), -20, 20)), 0.2f);
+                    maxDistance[i] = MathHelper.Lerp(maxDistance[i], -Math.Abs(MathHelper.Clamp((v.Y / 3), -20, 20)), 0.2f);
 
-                    Vector3 cameraPosition = new Vector3(Xsweep, Ysweep, cameraDistance[i]-maxDistance);
+                    Vector3 cameraPosition = new Vector3(Xsweep[i], Ysweep[i], cameraDistance[i]-maxDistance[i]);
                     cameraPosition += new Vector3(0, avatarPos[i].Y, 0);
                     CameraPos = cameraPosition;
 
                     view[i] = Matrix.CreateLookAt(cameraPosition,
                                                   new Vector3(avatarPos[i].X, avatarPos[i].Y, 0),
                                                   Vector3.Up);
-                    view[i].Translation = view[i].Translation + new Vector3(0, - ((maxDistance/15)/2), 0);
+                    view[i].Translation = view[i].Translation + new Vector3(0, - ((maxDistance[i]/15)/2), 0);
                         
 
                     if (localPlayers._avatar[i] != null) {

@@ -100,13 +100,6 @@ namespace AvatarRagdollsEngine
                     localPlayers._animation[i].Update(gameTime.ElapsedGameTime, true);
                 }
             }
-            if (TransitionPosition > 0 || pauseAlpha > 0)
-            {
-                float alpha = MathHelper.Lerp(1f - TransitionAlpha, 1f, pauseAlpha / 2);
-
-                ScreenManager.FadeBackBufferToBlack(alpha);
-            }
-
             //increment our interface counter
             blinking++;
         }
@@ -288,17 +281,20 @@ namespace AvatarRagdollsEngine
                         0, TextPosition, buttonPulseAmount, 0, 0);
                 }
 
-                //Show some static gesture options in the lobby
-                ScreenManager.SpriteBatch.Draw(blankTexture,new Rectangle(0, 615, 1280, 105),
-                            new Color(0f, 0f, 0f, .15f * TransitionAlpha));
+                //Show some static gesture options in the lobby, once, over the last window
+                if (i == 3)
+                {
+                    ScreenManager.SpriteBatch.Draw(blankTexture,new Rectangle(0, 615, 1280, 105),
+                                new Color(0f, 0f, 0f, .15f * TransitionAlpha));
 
-                selectedColor = Color.White;
+                    selectedColor = Color.White;
                     gestureText = "[X] load a random Avatar  [Y] load my Avatar";
                     Vector2 FontPosition = ScreenManager.Font.MeasureString(gestureText) / 2;
 
                     ScreenManager.SpriteBatch.DrawString(ScreenManager.Font, gestureText,
                         new Vector2(ScreenManager.GraphicsDevice.Viewport.Width / 2, 640), selectedColor * TransitionAlpha,
                         0, FontPosition, 1, 0, 0);
+                }
 
 
                 //draw the avatar
@@ -320,6 +316,14 @@ namespace AvatarRagdollsEngine
                     localPlayers._avatar[i].Draw(localPlayers._animation[i].BoneTransforms,
                         expression);
                 }
+            }
+
+            // If the game is transitioning on or off, or covered, fade it out to black.
+            if (TransitionPosition > 0 || pauseAlpha > 0)
+            {
+                float alpha = MathHelper.Lerp(1f - TransitionAlpha, 1f, pauseAlpha / 2);
+
+                ScreenManager.FadeBackBufferToBlack(alpha);
             }
         }
 
@@ -348,28 +352,25 @@ namespace AvatarRagdollsEngine
 
             results[(int)gamer.PlayerIndex] = AvatarDescription.BeginGetFromGamer(gamer,
                 new AsyncCallback(LoadAvatarDescription),
-                null);
+                gamer.PlayerIndex);
         }
 
         /// <summary>
         /// Initiated by 'LoadAvatar'. Deferred call to finish creation of
         /// an AvatarRenderer object.
         /// </summary>
-        /// <param name="result">Store async result of call</param>
+        /// <param name="result">Store async result of call; its state is the gamer's PlayerIndex</param>
         void LoadAvatarDescription(IAsyncResult result)
         {
-            AvatarDescription description = null;
-            int playerIndex =-1;
+            AvatarDescription description = AvatarDescription.EndGetFromGamer(result);
+            int playerIndex = (int)(PlayerIndex)result.AsyncState;
 
-            //Find associated gamer of call
+            //Forget the stored call, if it was stored before it completed
             int i;
             for (i = 0; i < 4; i++)
             {
-                if (results[i] != null &&
-                    results[i].IsCompleted)
+                if (results[i] == result)
                 {
-                    playerIndex = i;
-                    description = AvatarDescription.EndGetFromGamer(results[i]);
                     results[i] = null;
                 }
             }

@@ -127,9 +127,9 @@ namespace AvatarRagdollsEngine
         {
 
             mScores.fillPageFromFullList(listIndex, pageIndex, page);
-            // Integer division plus one; for example, 45 entries give 45 / 20 + 1 = 3 pages,
-            // numbered 0 to 2.
-            totalpages = mScores.getFullListSize(listIndex) / pageSize + 1;
+            // One page per 20 entries, rounded up, and at least one; for example, 45 entries give
+            // (45 - 1) / 20 + 1 = 3 pages, numbered 0 to 2, and 40 entries give 2.
+            totalpages = (mScores.getFullListSize(listIndex) - 1) / pageSize + 1;
 
             // Any screen pushed on top, such as a message box, makes this screen leave instead of
             // waiting underneath.

@@ -117,6 +117,16 @@ namespace Particle3DSample
             effect.Texture = content.Load<Texture2D>(settings.TextureName);
         }
 
+
+        /// <summary>
+        /// Releases the effect; the texture goes with the owner's ContentManager.
+        /// </summary>
+        protected override void UnloadContent()
+        {
+            if (effect != null)
+                effect.Dispose();
+        }
+
         #endregion
 
         #region Update and Draw

@@ -7,6 +7,7 @@ using AvatarRagdollsEngine;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.GamerServices;
 using Microsoft.Xna.Framework.Input;
+using Particle3DSample;
 using Xunit;
 
 namespace AvatarRagdolls.Tests
@@ -122,6 +123,8 @@ namespace AvatarRagdolls.Tests
             yield return d.Until(() => d.Screens.Last() is GameplayScreen { ScreenState: ScreenState.Active } next && next != first, "a new game", 1200);
             Assert.Single(d.Screens);
             Assert.True(localPlayers._isActive[0]);
+            // The first game's particle systems left with it.
+            Assert.Equal(5, d.Game.Components.OfType<ParticleSystem>().Count());
         }
     }
 }
