@@ -318,7 +318,7 @@ namespace AvatarRagdollsEngine
                 }
             }
 
-            // If the game is transitioning on or off, or covered, fade it out to black.
+            // If the lobby is transitioning on or off, or covered, fade it out to black.
             if (TransitionPosition > 0 || pauseAlpha > 0)
             {
                 float alpha = MathHelper.Lerp(1f - TransitionAlpha, 1f, pauseAlpha / 2);
