@@ -273,8 +273,7 @@ namespace AvatarRagdollsEngine
             for (int i = 0; i < OTHERAVATARS; i++)
             {
                 Vector2 position = new Vector2((i % 10) * 6 - 15, 80 * (i / 10 + 1));
-                Matrix psw = Matrix.Identity;
-                psw = Matrix.CreateTranslation(new Vector3(position.X, position.Y, 0f)) *
+                Matrix psw = Matrix.CreateTranslation(new Vector3(position.X, position.Y, 0f)) *
                                     Matrix.CreateRotationZ(MathHelper.ToRadians(PENDENZA));
                 position = new Vector2(psw.Translation.X, psw.Translation.Y);
                 this._otherRagdolls[i] = new ExtRagdoll(fWorld, position);
@@ -728,7 +727,7 @@ namespace AvatarRagdollsEngine
                                 _ragdoll[i]._head.Body.ApplyLinearImpulse(instantForce);
 
                                 jumpTime[i] -= gameTime.ElapsedGameTime.Milliseconds;
-                                force[i] -= force[i] * (float)gameTime.ElapsedGameTime.Milliseconds / 1000f;
+                                force[i] -= force[i] * gameTime.ElapsedGameTime.Milliseconds / 1000f;
                             }
                             else
                                 if (APressed[i] == false)
@@ -835,7 +834,7 @@ namespace AvatarRagdollsEngine
                 #endregion
 
                 if (fWorld != null)
-                    fWorld.Step((Math.Min((float)gameTime.ElapsedGameTime.TotalMilliseconds * 0.001f, (1f / 30f))));
+                    fWorld.Step(Math.Min((float)gameTime.ElapsedGameTime.TotalMilliseconds * 0.001f, 1f / 30f));
 
 
                 #region Spawnning major boxes
@@ -843,7 +842,7 @@ namespace AvatarRagdollsEngine
                 {
                     {
                         int StackSize = 2;
-                        Vector2 posSpawn = new Vector2((float)random.Next(-40, 40), 100 + avatarPos[pivotPlayer].Y / WORLDCONVERSIONFACTOR);
+                        Vector2 posSpawn = new Vector2(random.Next(-40, 40), 100 + avatarPos[pivotPlayer].Y / WORLDCONVERSIONFACTOR);
 
                         bool shouldSpawn = true;
 
@@ -876,7 +875,7 @@ namespace AvatarRagdollsEngine
 
                             spawnTime = 8000 - spawned * 25;
                             if (spawnTime < 4000)
-                                spawnTime = (4000);
+                                spawnTime = 4000;
                             spawned++;
                         }
                     }
@@ -887,7 +886,7 @@ namespace AvatarRagdollsEngine
                 }
 
 
-                waterLevel += (float)(0.0135f) + spawned * 0.000075f + (_ragdoll[pivotPlayer].Body.Position.Y - waterLevel) * 0.00025f;
+                waterLevel += 0.0135f + spawned * 0.000075f + (_ragdoll[pivotPlayer].Body.Position.Y - waterLevel) * 0.00025f;
                 #endregion
             }
             HandleCameraInput();
@@ -954,15 +953,15 @@ namespace AvatarRagdollsEngine
                 {
                     realEvent = true;
                     Vector2 s = contact.Manifold.LocalNormal;
-                    float angle = (float)Math.Atan2((double)(s.Y), (double)(s.X));
+                    float angle = (float)Math.Atan2(s.Y, s.X);
 
                     Vector2 relVel = Vector2.Zero;
 
                     if (angle < 0)
-                        relVel = new Vector2((float)(Math.Cos((-(double)angle)) * fixtureA.Body.LinearVelocity.X), (float)(Math.Sin((double)((2 * Math.PI)) + angle)) *
+                        relVel = new Vector2((float)(Math.Cos(-angle) * fixtureA.Body.LinearVelocity.X), (float)Math.Sin(2 * Math.PI + angle) *
                                 fixtureA.Body.LinearVelocity.Y); //inverto angolo
                     else
-                        relVel = new Vector2((float)(Math.Cos((angle)) * fixtureA.Body.LinearVelocity.X), (float)(Math.Sin((double)((2 * Math.PI)) - angle)) *
+                        relVel = new Vector2((float)(Math.Cos(angle) * fixtureA.Body.LinearVelocity.X), (float)Math.Sin(2 * Math.PI - angle) *
                                 fixtureA.Body.LinearVelocity.Y); //inverto angolo
 
                     if (numType != 2)
@@ -1146,7 +1145,7 @@ namespace AvatarRagdollsEngine
                     #endregion
                     #region the creating Text
                     int startAlt = (int)Math.Max(0, HEIGHT[p] - 10) / 10;
-                    int endAll = (int)Math.Min(startAlt + 2, (float)number.Length);
+                    int endAll = Math.Min(startAlt + 2, number.Length);
 
                     if (endAll >= startAlt)
                         for (int i = startAlt; i < endAll; i++)
@@ -1250,7 +1249,7 @@ namespace AvatarRagdollsEngine
                     #region hud
                     spriteBatch.Begin();
 
-                    Color nameTagColors = (Color.White);
+                    Color nameTagColors = Color.White;
                     if (playerisDead[p] == true)
                         nameTagColors = Color.Gray;
 
@@ -1277,7 +1276,7 @@ namespace AvatarRagdollsEngine
                         string name = localPlayers._gamer[p].Gamertag;
                         string gameover = "GAME OVER";
                         string score = maxHEIGHT[p].ToString("0.0") + " feet";
-                        float scale = 1 + (2 - (float)(deadMessage[p]) / 1000);
+                        float scale = 1 + (2 - (float)deadMessage[p] / 1000);
                         Color colore = Color.White * MathHelper.Clamp(((float)deadMessage[p] / 1000), 0.1f, 1f);
                         spriteBatch.DrawString(gameFont, name, new Vector2(ScreenManager.GraphicsDevice.Viewport.Width / 2, ScreenManager.GraphicsDevice.Viewport.Height / 2) - new Vector2(0, 40 * scale),
                             colore, 0, gameFont.MeasureString(name) / 2, scale, SpriteEffects.None, 0);
@@ -1323,10 +1322,6 @@ namespace AvatarRagdollsEngine
 
         void UpdateAvatarMovement(GameTime gameTime, int i)
         {
-            GamePadThumbSticks input = currentGamePadState[i].ThumbSticks;
-            Vector2 input2dl = input.Left;
-            Vector2 input2d = input.Right;
-
             if (localPlayers._avatar[i] != null && localPlayers._AvatarBoneTransforms[i] != null && localPlayers._isActive[i])
             {
                 avatarPos[i] = updateAvartarDoll(_ragdoll[i], ref localPlayers._AvatarBoneTransforms[i]);
@@ -1342,7 +1337,7 @@ namespace AvatarRagdollsEngine
 
         Vector3 updateAvartarDoll(ExtRagdoll ragdoll, ref List<Matrix> BoneTransforms)
         {
-            Transform t = new Transform();
+            Transform t;
 
             ragdoll.Body.GetTransform(out t);
             //CORPO ROOT
@@ -1359,31 +1354,31 @@ namespace AvatarRagdollsEngine
             float angle;
             ragdoll._upperRightArm[0].Body.GetTransform(out t);
             angle = -t.Angle + baseangle + MathHelper.ToRadians(90);
-            BoneTransforms[(int)AvatarBone.ArmUpperRight] = Matrix.CreateRotationZ((float)(angle));
+            BoneTransforms[(int)AvatarBone.ArmUpperRight] = Matrix.CreateRotationZ(angle);
             baseangle = t.Angle;
 
             ragdoll._lowerRightArm[0].Body.GetTransform(out t);
             angle = -t.Angle + baseangle;
-            BoneTransforms[(int)AvatarBone.ElbowRight] = Matrix.CreateRotationZ((float)(angle));
+            BoneTransforms[(int)AvatarBone.ElbowRight] = Matrix.CreateRotationZ(angle);
             baseangle = t.Angle;
 
             ragdoll._rightHand[0].Body.GetTransform(out t);
-            BoneTransforms[(int)AvatarBone.HandRight] = Matrix.CreateRotationZ((float)(-t.Angle + baseangle));
+            BoneTransforms[(int)AvatarBone.HandRight] = Matrix.CreateRotationZ(-t.Angle + baseangle);
 
 
             ragdoll.Body.GetTransform(out t);
             baseangle = t.Angle;
             ragdoll._upperLeftArm[0].Body.GetTransform(out t);
             angle = -t.Angle + baseangle - MathHelper.ToRadians(90);
-            BoneTransforms[(int)AvatarBone.ArmUpperLeft] = Matrix.CreateRotationZ((float)(angle));
+            BoneTransforms[(int)AvatarBone.ArmUpperLeft] = Matrix.CreateRotationZ(angle);
             baseangle = t.Angle;
 
             ragdoll._lowerLeftArm[0].Body.GetTransform(out t);
-            BoneTransforms[(int)AvatarBone.ElbowLeft] = Matrix.CreateRotationZ((float)(-t.Angle + baseangle));
+            BoneTransforms[(int)AvatarBone.ElbowLeft] = Matrix.CreateRotationZ(-t.Angle + baseangle);
             baseangle = t.Angle;
 
             ragdoll._leftHand[0].Body.GetTransform(out t);
-            BoneTransforms[(int)AvatarBone.HandLeft] = Matrix.CreateRotationZ((float)(-t.Angle + baseangle));
+            BoneTransforms[(int)AvatarBone.HandLeft] = Matrix.CreateRotationZ(-t.Angle + baseangle);
 
             //--------------------------------------------------------------
             // LEGS
@@ -1394,7 +1389,7 @@ namespace AvatarRagdollsEngine
             BoneTransforms[(int)AvatarBone.LegRight] = Matrix.CreateRotationZ(upperRightLeg);
 
             ragdoll._lowerRightLeg[0].Body.GetTransform(out t);
-            BoneTransforms[(int)AvatarBone.KneeRight] = Matrix.CreateRotationZ((float)(-t.Angle + baseangle - upperRightLeg));
+            BoneTransforms[(int)AvatarBone.KneeRight] = Matrix.CreateRotationZ(-t.Angle + baseangle - upperRightLeg);
 
             ////////////////////
             ragdoll.Body.GetTransform(out t);
@@ -1404,7 +1399,7 @@ namespace AvatarRagdollsEngine
             BoneTransforms[(int)AvatarBone.LegLeft] = Matrix.CreateRotationZ(upperLeftLeg);
 
             ragdoll._lowerLeftLeg[0].Body.GetTransform(out t);
-            BoneTransforms[(int)AvatarBone.KneeLeft] = Matrix.CreateRotationZ((float)(-t.Angle + baseangle - upperLeftLeg));
+            BoneTransforms[(int)AvatarBone.KneeLeft] = Matrix.CreateRotationZ(-t.Angle + baseangle - upperLeftLeg);
 
             return new Vector3(ragdoll.Body.Position.X * WORLDCONVERSIONFACTOR, ragdoll.Body.Position.Y * WORLDCONVERSIONFACTOR, 0);
         }
