@@ -38,8 +38,8 @@ namespace AvatarRagdollsEngine
         // Gameplayscreen Settings
         float cameraArc = CameraDefaultArc;
         float cameraRotation = CameraDefaultRotation;
-        const float CameraDefaultArc = 0.7853982f;
-        const float CameraDefaultRotation = (float)Math.PI;
+        const float CameraDefaultArc = MathHelper.PiOver4;
+        const float CameraDefaultRotation = MathHelper.Pi;
         const float CameraDefaultDistance = 64;
         float globalScale = 1.0f;
         const float WORLDCONVERSIONFACTOR = 0.1315f;
