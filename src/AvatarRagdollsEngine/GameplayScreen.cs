@@ -273,9 +273,9 @@ namespace AvatarRagdollsEngine
             for (int i = 0; i < OTHERAVATARS; i++)
             {
                 Vector2 position = new Vector2((i % 10) * 6 - 15, 80 * (i / 10 + 1));
-                Matrix psw = Matrix.CreateTranslation(new Vector3(position.X, position.Y, 0f)) *
+                Matrix placement = Matrix.CreateTranslation(new Vector3(position.X, position.Y, 0f)) *
                                     Matrix.CreateRotationZ(MathHelper.ToRadians(PENDENZA));
-                position = new Vector2(psw.Translation.X, psw.Translation.Y);
+                position = new Vector2(placement.Translation.X, placement.Translation.Y);
                 this._otherRagdolls[i] = new ExtRagdoll(fWorld, position);
 
                 this._otherRagdolls[i].Body.UserData = 1024;
@@ -485,12 +485,12 @@ namespace AvatarRagdollsEngine
             }
             if (PlayersNumber == 2)
             {
-                bool setton = false;
+                bool firstViewportSet = false;
                 for (int i = 0; i < 4; i++)
                     if (localPlayers._isActive[i] == true)
                     {
 
-                        if (setton == false)
+                        if (firstViewportSet == false)
                         {
                             viewport[i] = new Viewport
                             {
@@ -501,7 +501,7 @@ namespace AvatarRagdollsEngine
                                 Width = ScreenManager.GraphicsDevice.Viewport.Width / 2,
                                 Height = ScreenManager.GraphicsDevice.Viewport.Height
                             };
-                            setton = true;
+                            firstViewportSet = true;
                         }
                         else
                         {
@@ -652,10 +652,10 @@ namespace AvatarRagdollsEngine
 
                         if (currentGamePadState[i].IsConnected && localPlayers._isActive[i])
                         {
-                            float dist = 16000f * currentGamePadState[i].ThumbSticks.Right.X;
-                            _ragdoll[i].Body.ApplyTorque(-dist);
+                            float spin = 16000f * currentGamePadState[i].ThumbSticks.Right.X;
+                            _ragdoll[i].Body.ApplyTorque(-spin);
 
-                            if (Math.Abs(dist) > 100)
+                            if (Math.Abs(spin) > 100)
                             {
                                 if (wooshing == null || wooshing.State == SoundState.Stopped)
                                     AudioManager.PlaySoundEffect("Whoosh4",false, out wooshing);
@@ -732,8 +732,8 @@ namespace AvatarRagdollsEngine
                             else
                                 if (APressed[i] == false)
                                 {
-                                    Vector2 pos = new Vector2(currentGamePadState[i].ThumbSticks.Left.X, 0) * 500f;
-                                    _ragdoll[i]._head.Body.ApplyForce(pos);
+                                    Vector2 sideForce = new Vector2(currentGamePadState[i].ThumbSticks.Left.X, 0) * 500f;
+                                    _ragdoll[i]._head.Body.ApplyForce(sideForce);
                                     _ragdoll[i].Body.ApplyTorque(-1000f * currentGamePadState[i].ThumbSticks.Left.X);
                                 }
                             #endregion
@@ -753,9 +753,9 @@ namespace AvatarRagdollsEngine
                                 {
                                     playerisDead[i] = true;
                                     deadMessage[i] = 2400;
-                                    foreach (var j in _ragdoll[i]._allTheFixtures)
+                                    foreach (var part in _ragdoll[i]._allTheFixtures)
                                     {
-                                        j.Body.IgnoreGravity = true;
+                                        part.Body.IgnoreGravity = true;
                                     }
                                     localPlayers._avatar[i].AmbientLightColor = new Vector3(0, 0, 0);
                                     if (PlayersNumber > 1)
@@ -801,8 +801,8 @@ namespace AvatarRagdollsEngine
                         int StackSize = random.Next(2, 5);
                         if (HEIGHT[pivotPlayer] > 500)
                         {
-                            int kkk = random.Next(0, 4);
-                            if (kkk == 1)
+                            int skipRoll = random.Next(0, 4);
+                            if (skipRoll == 1)
                                 continue;
                         }
 
@@ -952,8 +952,8 @@ namespace AvatarRagdollsEngine
                 if (numType != 0)
                 {
                     realEvent = true;
-                    Vector2 s = contact.Manifold.LocalNormal;
-                    float angle = (float)Math.Atan2(s.Y, s.X);
+                    Vector2 normal = contact.Manifold.LocalNormal;
+                    float angle = (float)Math.Atan2(normal.Y, normal.X);
 
                     Vector2 relVel = Vector2.Zero;
 
@@ -1010,11 +1010,11 @@ namespace AvatarRagdollsEngine
                                         explosions.Add(new Explosion(explosionParticles, explosionSmokeParticles, new Vector3(fixtureB.Body.Position.X * WORLDCONVERSIONFACTOR, fixtureB.Body.Position.Y * WORLDCONVERSIONFACTOR, 0)));
 
 
-                                        Vector2 dirup = _ragdoll[i].Body.Position - fixtureB.Body.Position;
-                                        dirup.Normalize();
+                                        Vector2 awayFromBomb = _ragdoll[i].Body.Position - fixtureB.Body.Position;
+                                        awayFromBomb.Normalize();
 
                                         resetDollTimer[i] = 100;
-                                        Vector2 impulse = dirup * 150f;
+                                        Vector2 impulse = awayFromBomb * 150f;
 
                                         foreach (var v in _ragdoll[i]._allTheFixtures)
                                         {
@@ -1106,11 +1106,11 @@ namespace AvatarRagdollsEngine
                         ground.Draw(Matrix.CreateScale(110 * WORLDCONVERSIONFACTOR, 25 * WORLDCONVERSIONFACTOR, 12) * Matrix.CreateTranslation(0, -20 * WORLDCONVERSIONFACTOR, 0.5f) * Matrix.CreateTranslation(0, 0.8f, 0), view[p], projection[p], groundColor);
 
 
-                    int b = (int)(HEIGHT[p] / WORLDCONVERSIONFACTOR);
-                    int lolllo = (b - b % 61);
-                    if (lolllo >= 61)
-                        lolllo -= 61;
-                    for (float w = lolllo; w < lolllo + 61 * 3; w += 61)
+                    int heightInUnits = (int)(HEIGHT[p] / WORLDCONVERSIONFACTOR);
+                    int firstSegment = (heightInUnits - heightInUnits % 61);
+                    if (firstSegment >= 61)
+                        firstSegment -= 61;
+                    for (float w = firstSegment; w < firstSegment + 61 * 3; w += 61)
                     {
                         if (w > 15000)
                         {
@@ -1145,10 +1145,10 @@ namespace AvatarRagdollsEngine
                     #endregion
                     #region the creating Text
                     int startAlt = (int)Math.Max(0, HEIGHT[p] - 10) / 10;
-                    int endAll = Math.Min(startAlt + 2, number.Length);
+                    int endAlt = Math.Min(startAlt + 2, number.Length);
 
-                    if (endAll >= startAlt)
-                        for (int i = startAlt; i < endAll; i++)
+                    if (endAlt >= startAlt)
+                        for (int i = startAlt; i < endAlt; i++)
                         {
                             if (number[i] != null)
                             {
@@ -1162,18 +1162,18 @@ namespace AvatarRagdollsEngine
                     for (int i = 0; i < worldobjects.Count; i++)
                     {
                         Fixture2Model worldObject = worldobjects[i];
-                        Body fix = worldObject._fixture.Body;
-                        worldObject._model.Root.Transform = Matrix.CreateScale(worldObject.scaleFactor) * Matrix.CreateRotationZ(fix.Rotation) * Matrix.CreateTranslation(fix.Position.X * WORLDCONVERSIONFACTOR, fix.Position.Y * WORLDCONVERSIONFACTOR, 0) * Matrix.CreateTranslation(0, 0.8f, 0);
+                        Body body = worldObject._fixture.Body;
+                        worldObject._model.Root.Transform = Matrix.CreateScale(worldObject.scaleFactor) * Matrix.CreateRotationZ(body.Rotation) * Matrix.CreateTranslation(body.Position.X * WORLDCONVERSIONFACTOR, body.Position.Y * WORLDCONVERSIONFACTOR, 0) * Matrix.CreateTranslation(0, 0.8f, 0);
 
 
                         worldObject._model.Draw(gWorld, view[p], projection[p]);
 
-                        if ((fix.Position.Y < waterLevel - 10 && fix.BodyType == BodyType.Dynamic))
-                            fix.BodyType = BodyType.Static;
+                        if ((body.Position.Y < waterLevel - 10 && body.BodyType == BodyType.Dynamic))
+                            body.BodyType = BodyType.Static;
 
-                        if (fix.Position.Y < waterLevel - 50)
+                        if (body.Position.Y < waterLevel - 50)
                         {
-                            fWorld.RemoveBody(fix);
+                            fWorld.RemoveBody(body);
                             worldobjects.RemoveAt(i);
                             i--;
                         }
@@ -1218,9 +1218,9 @@ namespace AvatarRagdollsEngine
 
                     for (int i = 0; i < OTHERAVATARS; i++)
                     {
-                        Matrix transo = otherAvatarsRenderer[i].View;
-                        transo.Translation += new Vector3(avatarPos[pivotPlayer].X, WORLDCONVERSIONFACTOR * -verticalDelta, 0);
-                        otherAvatarsRenderer[i].View = transo;
+                        Matrix otherView = otherAvatarsRenderer[i].View;
+                        otherView.Translation += new Vector3(avatarPos[pivotPlayer].X, WORLDCONVERSIONFACTOR * -verticalDelta, 0);
+                        otherAvatarsRenderer[i].View = otherView;
                         otherAvatarsRenderer[i].Draw(otherAvatarsBoneTransforms[i], avatarExpression);
                     }
                     #endregion
@@ -1324,7 +1324,7 @@ namespace AvatarRagdollsEngine
         {
             if (localPlayers._avatar[i] != null && localPlayers._AvatarBoneTransforms[i] != null && localPlayers._isActive[i])
             {
-                avatarPos[i] = updateAvartarDoll(_ragdoll[i], ref localPlayers._AvatarBoneTransforms[i]);
+                avatarPos[i] = updateAvatarDoll(_ragdoll[i], ref localPlayers._AvatarBoneTransforms[i]);
 
                 Matrix theWorld = Matrix.Identity;
                 theWorld.Translation = avatarPos[i];
@@ -1335,7 +1335,7 @@ namespace AvatarRagdollsEngine
             }
         }
 
-        Vector3 updateAvartarDoll(ExtRagdoll ragdoll, ref List<Matrix> BoneTransforms)
+        Vector3 updateAvatarDoll(ExtRagdoll ragdoll, ref List<Matrix> BoneTransforms)
         {
             Transform t;
 
@@ -1493,9 +1493,9 @@ namespace AvatarRagdollsEngine
         // Find a point on a circle, given a point and a radius
         private Vector3 RandomPointOnCircle(float radius, float X, float Y)
         {
-            double Radans = random.NextDouble() * Math.PI * 2;
-            float x = (float)Math.Cos(Radans);
-            float y = (float)Math.Sin(Radans);
+            double radians = random.NextDouble() * Math.PI * 2;
+            float x = (float)Math.Cos(radians);
+            float y = (float)Math.Sin(radians);
             return new Vector3((x * radius) + Y, (y * radius) + X, 0);
         }
 
