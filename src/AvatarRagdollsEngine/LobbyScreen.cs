@@ -225,16 +225,16 @@ namespace AvatarRagdollsEngine
                             Color.White * TransitionAlpha);
                     }
 
-                    Vector2 namePosition = ScreenManager.Font.MeasureString(localPlayers._gamer[i].Gamertag) / 2;
+                    Vector2 nameOrigin = ScreenManager.Font.MeasureString(localPlayers._gamer[i].Gamertag) / 2;
 
                     ScreenManager.SpriteBatch.DrawString(ScreenManager.Font, localPlayers._gamer[i].Gamertag,
                         new Vector2(100 + i * 280 + avatarWindow.Width / 2, 155),
-                        Color.Black * TransitionAlpha, 0, namePosition, 1, 0, 0);
+                        Color.Black * TransitionAlpha, 0, nameOrigin, 1, 0, 0);
 
                     if (i != (int)ControllingPlayer)
                     {
 
-                        if (!localPlayers._isActive[(int)i])
+                        if (!localPlayers._isActive[i])
                         {
                             selectedColor = Color.Red;
                             gestureText = "A to join";
@@ -259,12 +259,12 @@ namespace AvatarRagdollsEngine
                     }
 
 
-                    //calculate the position to draw this text
-                    Vector2 TextPosition = ScreenManager.Font.MeasureString(gestureText) / 2 * buttonPulseAmount;
+                    //calculate the origin to draw this text around
+                    Vector2 textOrigin = ScreenManager.Font.MeasureString(gestureText) / 2 * buttonPulseAmount;
                     //draw the text
                     ScreenManager.SpriteBatch.DrawString(ScreenManager.Font, gestureText,
                         new Vector2(100 + i * 280 + avatarWindow.Width / 2 - 10, 540), selectedColor * TransitionAlpha,
-                        0, TextPosition, buttonPulseAmount, 0, 0);
+                        0, textOrigin, buttonPulseAmount, 0, 0);
 
                 }
                 else
@@ -272,13 +272,13 @@ namespace AvatarRagdollsEngine
                     selectedColor = Color.Gray;
                     gestureText = "Sign-in";
 
-                    //calculate the position to draw this text
-                    Vector2 TextPosition = ScreenManager.Font.MeasureString(gestureText) / 2 * buttonPulseAmount;
+                    //calculate the origin to draw this text around
+                    Vector2 textOrigin = ScreenManager.Font.MeasureString(gestureText) / 2 * buttonPulseAmount;
 
                     //draw the text
                     ScreenManager.SpriteBatch.DrawString(ScreenManager.Font, gestureText,
                         new Vector2(100 + i * 280 + avatarWindow.Width / 2, 540), selectedColor * TransitionAlpha,
-                        0, TextPosition, buttonPulseAmount, 0, 0);
+                        0, textOrigin, buttonPulseAmount, 0, 0);
                 }
 
                 //Show some static gesture options in the lobby, once, over the last window
@@ -289,11 +289,11 @@ namespace AvatarRagdollsEngine
 
                     selectedColor = Color.White;
                     gestureText = "[X] load a random Avatar  [Y] load my Avatar";
-                    Vector2 FontPosition = ScreenManager.Font.MeasureString(gestureText) / 2;
+                    Vector2 textOrigin = ScreenManager.Font.MeasureString(gestureText) / 2;
 
                     ScreenManager.SpriteBatch.DrawString(ScreenManager.Font, gestureText,
                         new Vector2(ScreenManager.GraphicsDevice.Viewport.Width / 2, 640), selectedColor * TransitionAlpha,
-                        0, FontPosition, 1, 0, 0);
+                        0, textOrigin, 1, 0, 0);
                 }
 
 
@@ -301,10 +301,10 @@ namespace AvatarRagdollsEngine
                 ScreenManager.SpriteBatch.End();
                 if (localPlayers._avatar[i] != null && !localPlayers._avatar[i].IsDisposed)
                 {
-                    localPlayers._avatar[i].World = Matrix.Identity * Matrix.CreateTranslation(0,0,0);
+                    localPlayers._avatar[i].World = Matrix.Identity;
                     
                     Matrix avatarView = Matrix.CreateLookAt(new Vector3(0, 0, -5), new Vector3(0, 0, 0), Vector3.Up) *
-                        Matrix.CreateTranslation(-2.3f + (i) * (1.55f), -.59f, 0f);
+                        Matrix.CreateTranslation(-2.3f + i * 1.55f, -.59f, 0f);
 
                     localPlayers._avatar[i].View = avatarView;
 
@@ -348,7 +348,7 @@ namespace AvatarRagdollsEngine
 
         private void LoadAvatar(SignedInGamer gamer)
         {
-            localPlayers.UnloadAvatar((AvatarRenderer)((Gamer)gamer).Tag);
+            localPlayers.UnloadAvatar((AvatarRenderer)gamer.Tag);
 
             results[(int)gamer.PlayerIndex] = AvatarDescription.BeginGetFromGamer(gamer,
                 new AsyncCallback(LoadAvatarDescription),
@@ -366,8 +366,7 @@ namespace AvatarRagdollsEngine
             int playerIndex = (int)(PlayerIndex)result.AsyncState;
 
             //Forget the stored call, if it was stored before it completed
-            int i;
-            for (i = 0; i < 4; i++)
+            for (int i = 0; i < 4; i++)
             {
                 if (results[i] == result)
                 {
@@ -396,9 +395,6 @@ namespace AvatarRagdollsEngine
             localPlayers._AvatarBoneTransforms[playerIndex][20] = Matrix.CreateRotationZ(MathHelper.ToRadians(0));
 
             #endregion
-
-            description = null;
-
         }
 
         #endregion
