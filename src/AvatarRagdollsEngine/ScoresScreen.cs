@@ -233,9 +233,9 @@ namespace AvatarRagdollsEngine
                             // "Ft. 123.4".
                             spriteBatch.DrawString(scorefont, score.RankAtLastPageFill + ".", position, scoreColor); 
                             position += new Vector2(100, 0); 
-                            spriteBatch.DrawString(scorefont, (score.Gamertag).ToString(), position, scoreColor); 
+                            spriteBatch.DrawString(scorefont, score.Gamertag, position, scoreColor); 
                             position += new Vector2(470, 0); 
-                            spriteBatch.DrawString(scorefont, (" Ft. " + (score.Score / 10f)).ToString(), position, scoreColor);          
+                            spriteBatch.DrawString(scorefont, " Ft. " + score.Score / 10f, position, scoreColor);          
                             shift += ScoresScreen.SHIFT;        
                         }      
                     }      
@@ -244,22 +244,14 @@ namespace AvatarRagdollsEngine
                     } 
                 }
 
-                {
-                    // Shows the page as one-based, for example "PAGE [1/3]" for pageIndex 0.
-                    string label = "Press [B] to exit, [DOWN/UP] to change page, PAGE [" + (pageIndex + 1) + "/" + totalpages + "]";
-                    {
-                        {
-                            // Centres the label on the viewport width and places it 50 px above
-                            // the panel's bottom (y 616 in the 1280×720 example).
-                            float x = (-1 * menufont.MeasureString(label).X +
-                            ScreenManager.GraphicsDevice.Viewport.Width) / 2;
-                            spriteBatch.DrawString(menufont, label, new Vector2(x, (float)(effectRect.Bottom - 50)), Color.White * TransitionAlpha);
-                        }
-                    }
-                }
+                // Shows the page as one-based, for example "PAGE [1/3]" for pageIndex 0.
+                string label = "Press [B] to exit, [DOWN/UP] to change page, PAGE [" + (pageIndex + 1) + "/" + totalpages + "]";
+                // Centres the label on the viewport width and places it 50 px above the panel's
+                // bottom (y 616 in the 1280×720 example).
+                float x = (ScreenManager.GraphicsDevice.Viewport.Width - menufont.MeasureString(label).X) / 2;
+                spriteBatch.DrawString(menufont, label, new Vector2(x, effectRect.Bottom - 50), Color.White * TransitionAlpha);
 
                 spriteBatch.End();
-                return;
             }
         }
 
