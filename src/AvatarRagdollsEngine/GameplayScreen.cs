@@ -901,7 +901,6 @@ namespace AvatarRagdollsEngine
 
             // Otherwise move the player position.
             int playerIndex = (int)ControllingPlayer.Value;
-            var keyboardState = input.CurrentKeyboardStates[playerIndex];
             var gamePadState = input.CurrentGamePadStates[playerIndex];
 
 
